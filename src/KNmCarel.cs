@@ -55,15 +55,19 @@ namespace KNmCarelBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KNmCarelBD.ServiceReference.IKNmCarelWCF>(valueA, valueB).Channel;           
         }
         #endregion
 
         #region Metodos Genericos para el Uso de DataSet
         /// <summary>
-        /// Applies a delta through the named provider. On a CommunicationException it reconnects,
-        /// logs in again and retries once; a second failure inside the catch block is not caught
-        /// again and reaches COM as it stands.
+        /// Applies a delta through the named provider. On a CommunicationException it reconnects and
+        /// logs in again, but does not resend the delta, which the server may already have applied;
+        /// the failure becomes a COMException. A failure while reconnecting reaches COM as it stands.
         /// </summary>
         public Object AS_ApplyUpdates(string ProviderName, Object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
@@ -86,15 +90,10 @@ namespace KNmCarelBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ce1)
             {
                 InicializaServer();
-                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                {
-                    return (System.DBNull.Value);
-                }
-                return (result);
+                throw new System.Runtime.InteropServices.COMException(ce1.Message);
             }
             catch (System.TimeoutException ti)
             {
@@ -585,7 +584,18 @@ namespace KNmCarelBD
                 }
                 else
                 {
-                    ((ICommunicationObject)com).Close();
+                    try
+                    {
+                        ((ICommunicationObject)com).Close();
+                    }
+                    catch (System.ServiceModel.CommunicationException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
+                    catch (System.TimeoutException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
                 }
             }
         }

@@ -223,6 +223,9 @@ namespace KNmCarelBD.Tests
                 object salida;
                 var ex = Assert.Throws<COMException>(() => carel.Generic(new object[] { 1 }, out salida));
                 Assert.Contains("tiempo de inactividad", ex.Message);
+                int errores;
+                Assert.Throws<COMException>(() => proveedor.AS_ApplyUpdates("Perdida", new object[] { 1 }, 0, out errores, ref owner));
+                Assert.DoesNotContain("AS_ApplyUpdates", tercero.Salida);
             }
         }
     }
