@@ -21,8 +21,8 @@ namespace KNmCarelBD
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         #endregion
 
         #region Constructor
@@ -37,7 +37,7 @@ namespace KNmCarelBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA,g_valueB);
+            Set_Appserver(g_host,g_port);
             // The service requires a session, so a fresh channel has no login state until
             // ProgramLogin is sent again on it.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
@@ -53,8 +53,8 @@ namespace KNmCarelBD
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
