@@ -328,7 +328,7 @@ namespace KNmCarelBD
                 Object[] tempData = (object[])p_data_in;
                 object[] outData;
                 int res = com.ProgramLogin(tempData, out outData, out p_txtError);
-                p_data_out = (Object)outData;
+                p_data_out = outData;
                 return res;
 
             }
@@ -349,9 +349,9 @@ namespace KNmCarelBD
                     throw new System.Runtime.InteropServices.COMException(ce1.Message);
                 }
             }
-            catch (System.TimeoutException e3)
+            catch (System.TimeoutException ti)
             {
-                throw new System.Runtime.InteropServices.COMException(e3.Message);
+                throw new System.Runtime.InteropServices.COMException(ti.Message);
             }
             catch (Exception ue)
             {
@@ -381,7 +381,7 @@ namespace KNmCarelBD
             {
                 object[] outData;
                 int res = com.Generic(tempData, out outData);
-                pDataOUT = (Object)outData;
+                pDataOUT = outData;
                 return res;
 
             }
@@ -465,7 +465,7 @@ namespace KNmCarelBD
                 Object[] tempData = (Object[])pArrPrograma;
                 Object[] tempDataOut;
                 com.BuscarPathProgramaArreglo(tempData, pStParams, pStTipUsua, pStCodUsua, out tempDataOut);
-                pDataOUT = (Object)tempDataOut;
+                pDataOUT = tempDataOut;
             }
             catch (FaultException ex)
             {
@@ -489,8 +489,7 @@ namespace KNmCarelBD
             try
             {
                 Object[] tempData = (Object[])pDataIN;
-                int res = com.GenerarRMT(tempData);
-                return res;
+                return com.GenerarRMT(tempData);
             }
             catch (FaultException ex)
             {
@@ -540,7 +539,7 @@ namespace KNmCarelBD
                 object[] tempData = (object[])pDataIN;
                 object[] tempDataOut;
                 int res = com.EjecutarSQL(tempData, out tempDataOut, out pStError);
-                pDataOUT = (Object)tempDataOut;
+                pDataOUT = tempDataOut;
                 return res;
             }
             catch (FaultException ex)
@@ -562,8 +561,7 @@ namespace KNmCarelBD
         }
         #endregion
         /// <summary>
-        /// No handler is attached to the channel's Faulted event anywhere shown, so this has no
-        /// effect.
+        /// No handler is attached to the channel's Faulted event, so this has no effect.
         /// </summary>
         private void OnChannelFaulted(object sender, EventArgs e)
         {
